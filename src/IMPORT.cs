@@ -3,36 +3,213 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 
 
-using RestSharp;
-using Teltano.CNH;
-using Teltano.FieldData;
-using Teltano.GeoAPI;
-using Teltano.GeoJson;
-using Teltano.JACTO;
-using Teltano.JD;
-using Teltano.ISOXML;
-using Teltano.STARA;
-using Teltano.TRIMBLE;
-using Teltano.TRIMBLE.AgAPI;
-using Teltano.AGCO;
-using Teltano.Utils;
-using Teltano.IO;
-using Teltano.Shapefile;
-using Teltano.Licensing;
-using Teltano.PrecisionPlanting;
-using Teltano.Topcon;
+using Tecgraf.FieldData;
+using Tecgraf.GeoAPI;
+using Tecgraf.GeoAPI.GeometryConversionExtensions;
+using Tecgraf.TRIMBLE;
+using Tecgraf.AGCO;
+using Tecgraf.Utils;
+using Tecgraf.IO;
+using Tecgraf.Shapefile;
+using Tecgraf.Licensing;
 using AGInterfaces.Models;
 using AGK_Translation_Loader;
-using static Teltano.GeoAPI.CS_Convertion;
+using static Tecgraf.GeoAPI.CS_Convertion;
 using PathC = System.IO.Path;
+using LicenseProvider = Tecgraf.Licensing.LicenseProvider;
 
 namespace AGInterfaces
 {
     public partial class IMPORT : Form
     {
+        internal int EPSG_ORI;
+        internal int EPSG_PROJ;
+        // Percentage of the features to keep; every _fator-th feature is kept when it isn't 100.
+        private int _percent = 100;
+        private int _fator = 1;
+        private Brands.Name _selectedBrand;
+        private bool _anyEmpty;
+        private bool _convert2shp;
+        private string secret;
+        private object _impInstance;
+        // Set by CS_CHECK: whether the coordinate system was checked, and whether it was allowed.
+        internal static bool _CS_ALLOWED;
+        internal static bool _CS_CHECKED;
+
+        /// <summary>
+        /// What the last import read, for the host program.
+        /// </summary>
+        public List<Featureset> Importados { get; private set; } = new List<Featureset>();
+
+        /// <summary>
+        /// The import dialog for one brand, reading from EPSG epsgOri into epsgProj. With
+        /// convert2shp every set read is also written as a shapefile.
+        /// </summary>
+        public IMPORT(Brands.Name brand, int epsgOri, int epsgProj, string secret, bool convert2shp = false)
+        {
+            InitializeComponent();
+            _selectedBrand = brand;
+            EPSG_ORI = epsgOri;
+            EPSG_PROJ = epsgProj;
+            this.secret = secret;
+            _convert2shp = convert2shp;
+            _CS_ALLOWED = _CS_CHECKED = false;
+            cbPercent.SelectedIndex = 0;
+            Text += " " + brand;
+            Licensing.Initialize(secret);
+        }
+
+        private void btnPasta_Click(object sender, EventArgs e)
+        {
+            using (FolderBrowserDialog dialog = new FolderBrowserDialog())
+            {
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                    CarregaPasta(dialog.SelectedPath);
+            }
+        }
+
+        /// <summary>
+        /// Fills the tree with the files of the selected folder that the brand reads.
+        /// </summary>
+        internal void CarregaPasta(string selectedFolder)
+        {
+            tree.Nodes.Clear();
+            switch (_selectedBrand)
+            {
+                case Brands.Name.FENDT: PopulateFendtZip(selectedFolder, "*.zip"); break;
+                case Brands.Name.TRIMBLE: PopulateAgData(selectedFolder); break;
+                case Brands.Name.SHP:
+                case Brands.Name.VALTRA:
+                case Brands.Name.MASSEY: PopulateArquivos(selectedFolder, "*.shp"); break;
+                case Brands.Name.KML: PopulateArquivos(selectedFolder, "*.kml", "*.kmz"); break;
+                case Brands.Name.GEOJSON: PopulateArquivos(selectedFolder, "*.geojson"); break;
+                case Brands.Name.VERION: PopulateArquivos(selectedFolder, "*.txt"); break;
+            }
+        }
+
+        private void btnImportar_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                Importados = Importa();
+                DialogResult = DialogResult.OK;
+            }
+            catch (Exception ex) when (ex == LicenseProvider.exception)
+            {
+                MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
+        }
+
+        /// <summary>
+        /// Reads the checked files with the brand's reader into a new list. A refused licence
+        /// throws the licence provider's exception.
+        /// </summary>
+        internal List<Featureset> Importa()
+        {
+            _percent = int.Parse((string)cbPercent.SelectedItem);
+            _fator = 100 / _percent;
+            List<Featureset> LFS = new List<Featureset>();
+            switch (_selectedBrand)
+            {
+                case Brands.Name.SHP:
+                case Brands.Name.VALTRA:
+                case Brands.Name.MASSEY:
+                case Brands.Name.TRIMBLE: ReadSHP(LFS); break;
+                case Brands.Name.KML: ReadKML(LFS); break;
+                case Brands.Name.GEOJSON: ReadGeoJson(LFS); break;
+                case Brands.Name.FENDT: ReadFendtZip(LFS); break;
+                case Brands.Name.VERION: ReadVERION(LFS); break;
+            }
+            return LFS;
+        }
+
+        /// <summary>
+        /// Marks the coordinate system checked. A coordinate that isn't latitude/longitude is
+        /// refused; otherwise it is allowed, and a UTM target (WGS 84 or SIRGAS 2000) is moved to
+        /// the zone of the same datum that holds the point.
+        /// </summary>
+        internal static (bool, int) CS_CHECK(double lat, double lon, int epsg)
+        {
+            _CS_CHECKED = true;
+            _CS_ALLOWED = new Tecgraf.FieldData.Point(lon, lat).IsLatLong();
+            if (!_CS_ALLOWED)
+                return (false, epsg);
+
+            CoordinateSystemConversion.FindUTMZone(lon, lat, out int zone, out string hemisphere);
+            int sirgas = (hemisphere == "S" ? 31960 : 31954) + zone;
+            if (epsg / 100 == 326 || epsg / 100 == 327)
+                epsg = (hemisphere == "S" ? 32700 : 32600) + zone;
+            else if (epsg >= 31965 && epsg <= 31985 && sirgas >= 31965 && sirgas <= 31985)
+                epsg = sirgas;
+            return (true, epsg);
+        }
+
+        /// <summary>
+        /// Writes fs as a shapefile named after name and its geometry into the data folder, under
+        /// the client, farm and field folders that are given.
+        /// </summary>
+        private void Convert2Shapefile(Featureset fs, string name, string client = null, string farm = null, string field = null)
+        {
+            string folder = PathC.Combine(new[] { Utils._DataFolder, client, farm, field }.Where(p => p != null).ToArray());
+            Directory.CreateDirectory(folder);
+            string file = PathC.Combine(folder, PathC.GetFileNameWithoutExtension(name) + "_" + fs.GeometryType + ".shp");
+            NetTopologySuite.IO.Esri.Shapefile.WriteAllFeatures(fs.To_NTS_Featureset(), file);
+        }
+
+        /// <summary>
+        /// One top node for the brand and a child per matching file in the folder or its
+        /// subfolders: key the full path, text the path relative to the folder.
+        /// </summary>
+        private void PopulateArquivos(string selectedFolder, params string[] filters)
+        {
+            List<string> files = new List<string>();
+            foreach (string filter in filters)
+                files.AddRange(Tecgraf.IO.IO.BrowseFiles(selectedFolder, true, filter));
+
+            if (files.Count > 0)
+            {
+                TreeNode primeiroNv = tree.Nodes.Add(_selectedBrand.ToString(), _selectedBrand.ToString());
+                foreach (string file in files)
+                    primeiroNv.Nodes.Add(file, file.Substring(selectedFolder.Length).TrimStart(PathC.DirectorySeparatorChar));
+
+                tree.Enabled = true;
+                tree.ExpandAll();
+                tree.Nodes[0].EnsureVisible();
+            }
+            else
+            {
+                lbStatus.Text = "Nenhum arquivo encontrado na pasta";
+            }
+        }
+
+        /// <summary>
+        /// One top node a field folder of the card (client/farm/field) and a child per shapefile
+        /// under it: key the full path, text the path relative to the field folder.
+        /// </summary>
+        private void PopulateTrimble(Dictionary<string, List<string>> summaryR)
+        {
+            foreach (var field in summaryR)
+            {
+                DirectoryInfo fieldFolder = new DirectoryInfo(field.Key);
+                TreeNode fieldNode = tree.Nodes.Add(field.Key, fieldFolder.Parent.Parent.Name + "/" + fieldFolder.Parent.Name + "/" + fieldFolder.Name);
+                foreach (string shapeItem in field.Value)
+                    fieldNode.Nodes.Add(shapeItem, shapeItem.Substring(field.Key.Length).TrimStart(PathC.DirectorySeparatorChar));
+            }
+        }
+
+        /// <summary>
+        /// Drops the top-level nodes left without children.
+        /// </summary>
+        private void LimpaNodesVazios(TreeView tree)
+        {
+            foreach (TreeNode node in tree.Nodes.Cast<TreeNode>().Where(n => n.Nodes.Count == 0).ToList())
+                tree.Nodes.Remove(node);
+        }
+
         /// <summary>
         /// Reads each checked shapefile into LFS. Depending on the settings it thins the features
         /// and adds brand attributes. fix selects the reader that applies automatic geometry fixes.
@@ -75,7 +252,7 @@ namespace AGInterfaces
                         // The first coordinate arrives as X then Y. CS_CHECK is passed Y first
                         // (index 1), then X. CS_CHECK may also replace EPSG_PROJ, and that new
                         // target stays in place for every file read after this one.
-                        var lfirst = Teltano.Shapefile.Reader.ReadSHPFirstCoordinate(nodeItem.Name);
+                        var lfirst = Tecgraf.Shapefile.Reader.ReadSHPFirstCoordinate(nodeItem.Name);
                         if (lfirst.Count == 2)
                             (iscs_check, EPSG_PROJ) = CS_CHECK(lfirst[1], lfirst[0], EPSG_PROJ);
                     }
@@ -101,9 +278,9 @@ namespace AGInterfaces
                         }
 
                         if (fix)
-                            fs = Teltano.Shapefile.Reader.ReadSHP(nodeItem.Name, ckbAtts.Checked, ckbCvtInnerRingsRate.Checked, EPSG_ORI, EPSG_PROJ);
+                            fs = Tecgraf.Shapefile.Reader.ReadSHP(nodeItem.Name, ckbAtts.Checked, ckbCvtInnerRingsRate.Checked, EPSG_ORI, EPSG_PROJ);
                         else
-                            fs = Teltano.Shapefile.Reader.ReadSHPNoAutoFix(nodeItem.Name, ckbAtts.Checked, ckbCvtInnerRingsRate.Checked, EPSG_ORI, EPSG_PROJ);
+                            fs = Tecgraf.Shapefile.Reader.ReadSHPNoAutoFix(nodeItem.Name, ckbAtts.Checked, ckbCvtInnerRingsRate.Checked, EPSG_ORI, EPSG_PROJ);
                     }
 
                     // A file is accepted only when the coordinate check passed and at least one
@@ -216,23 +393,23 @@ namespace AGInterfaces
                         // a 4326 source iscs_check stays false and no set is added.
                         switch (lfs[0].GeometryType)
                         {
-                            case Teltano.GeoAPI.GeometryType.Point:
-                                Teltano.FieldData.Point lpp = ((Teltano.GeoAPI.Point)(lfs[0].GetFeature(0))).point;
+                            case Tecgraf.GeoAPI.GeometryType.Point:
+                                Tecgraf.FieldData.Point lpp = ((Tecgraf.GeoAPI.Point)(lfs[0].GetFeature(0))).point;
                                 lfirst = new List<double> { lpp.X, lpp.Y };
                                 break;
 
-                            case Teltano.GeoAPI.GeometryType.Line:
-                                Teltano.FieldData.Point lpl = ((Teltano.GeoAPI.Line)lfs[0].GetFeature(0)).Points[0];
+                            case Tecgraf.GeoAPI.GeometryType.Line:
+                                Tecgraf.FieldData.Point lpl = ((Tecgraf.GeoAPI.Line)lfs[0].GetFeature(0)).Points[0];
                                 lfirst = new List<double> { lpl.X, lpl.Y };
                                 break;
 
-                            case Teltano.GeoAPI.GeometryType.Polygon:
-                                Teltano.FieldData.Point lpplg = ((Teltano.GeoAPI.Polygon)lfs[0].GetFeature(0)).OuterRing[0];
+                            case Tecgraf.GeoAPI.GeometryType.Polygon:
+                                Tecgraf.FieldData.Point lpplg = ((Tecgraf.GeoAPI.Polygon)lfs[0].GetFeature(0)).OuterRing[0];
                                 lfirst = new List<double> { lpplg.X, lpplg.Y };
                                 break;
 
-                            case Teltano.GeoAPI.GeometryType.MultiPolygon:
-                                Teltano.FieldData.Point lpm = ((Teltano.GeoAPI.MultiPolygon)lfs[0].GetFeature(0)).Polygons[0].OuterRing[0];
+                            case Tecgraf.GeoAPI.GeometryType.MultiPolygon:
+                                Tecgraf.FieldData.Point lpm = ((Tecgraf.GeoAPI.MultiPolygon)lfs[0].GetFeature(0)).Polygons[0].OuterRing[0];
                                 lfirst = new List<double> { lpm.X, lpm.Y };
                                 break;
 
@@ -339,23 +516,23 @@ namespace AGInterfaces
                         List<double> lfirst = new List<double>();
                         switch (lfs[0].GeometryType)
                         {
-                            case Teltano.GeoAPI.GeometryType.Point:
-                                Teltano.FieldData.Point lpp = ((Teltano.GeoAPI.Point)(lfs[0].GetFeature(0))).point;
+                            case Tecgraf.GeoAPI.GeometryType.Point:
+                                Tecgraf.FieldData.Point lpp = ((Tecgraf.GeoAPI.Point)(lfs[0].GetFeature(0))).point;
                                 lfirst = new List<double> { lpp.X, lpp.Y };
                                 break;
 
-                            case Teltano.GeoAPI.GeometryType.Line:
-                                Teltano.FieldData.Point lpl = ((Teltano.GeoAPI.Line)lfs[0].GetFeature(0)).Points[0];
+                            case Tecgraf.GeoAPI.GeometryType.Line:
+                                Tecgraf.FieldData.Point lpl = ((Tecgraf.GeoAPI.Line)lfs[0].GetFeature(0)).Points[0];
                                 lfirst = new List<double> { lpl.X, lpl.Y };
                                 break;
 
-                            case Teltano.GeoAPI.GeometryType.Polygon:
-                                Teltano.FieldData.Point lpplg = ((Teltano.GeoAPI.Polygon)lfs[0].GetFeature(0)).OuterRing[0];
+                            case Tecgraf.GeoAPI.GeometryType.Polygon:
+                                Tecgraf.FieldData.Point lpplg = ((Tecgraf.GeoAPI.Polygon)lfs[0].GetFeature(0)).OuterRing[0];
                                 lfirst = new List<double> { lpplg.X, lpplg.Y };
                                 break;
 
-                            case Teltano.GeoAPI.GeometryType.MultiPolygon:
-                                Teltano.FieldData.Point lpm = ((Teltano.GeoAPI.MultiPolygon)lfs[0].GetFeature(0)).Polygons[0].OuterRing[0];
+                            case Tecgraf.GeoAPI.GeometryType.MultiPolygon:
+                                Tecgraf.FieldData.Point lpm = ((Tecgraf.GeoAPI.MultiPolygon)lfs[0].GetFeature(0)).Polygons[0].OuterRing[0];
                                 lfirst = new List<double> { lpm.X, lpm.Y };
                                 break;
 
@@ -431,13 +608,13 @@ namespace AGInterfaces
         /// </summary>
         private void PopulateFendtZip(string selectedFolder, string filter)
         {
-            List<string> zipFiles = Teltano.IO.IO.BrowseFiles(selectedFolder, false, filter);
+            List<string> zipFiles = Tecgraf.IO.IO.BrowseFiles(selectedFolder, false, filter);
             string folderSufix = "Fendt";
             string path = PathC.Combine(PathC.GetTempPath(), folderSufix);
 
             // The shared folder is cleared first so shapefiles from an earlier run don't show up
             // in the list.
-            Teltano.IO.IO.DeleteFolderRecursively2(path);
+            Tecgraf.IO.IO.DeleteFolderRecursively2(path);
 
             List<string> lShapes = new List<string>();
             foreach (string zipFile in zipFiles)
@@ -478,8 +655,8 @@ namespace AGInterfaces
             List<string> lShapesNames = new List<string>();
             try
             {
-                var pathZip = Teltano.IO.ZIP.Unzip(zipFile, true, specificFolder);
-                lShapesNames = Teltano.IO.IO.BrowseFiles(pathZip, false, "*.shp");
+                var pathZip = Tecgraf.IO.ZIP.Unzip(zipFile, true, specificFolder);
+                lShapesNames = Tecgraf.IO.IO.BrowseFiles(pathZip, false, "*.shp");
             }
             catch
             {

@@ -1,5 +1,3 @@
-using AGInterfaces.JD;
-
 namespace AGInterfaces
 {
     /// <summary>

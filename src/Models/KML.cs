@@ -3,7 +3,6 @@ using NetTopologySuite.Features;
 using NetTopologySuite.Geometries;
 using NetTopologySuite.IO;
 using Newtonsoft.Json;
-using RestSharp;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,13 +11,11 @@ using System.Linq;
 using System.Windows.Forms;
 using Tecgraf.FieldData;
 using Tecgraf.GeoAPI;
-using Tecgraf.Pro.Exceptions;
-using Tecgraf.Pro.IO;
 using Tecgraf.Shapefile;
-using Tecgraf.Shapefile.Utils;
 using Tecgraf.Utils;
 using static AGE.COORDINATES;
 using static Tecgraf.Licensing.LicenseProvider;
+using GeometryType = Tecgraf.GeoAPI.GeometryType;
 
 namespace AGInterfaces.Models
 {

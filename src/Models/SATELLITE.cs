@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using Tecgraf.FieldData;
 using Tecgraf.GeoAPI;
-using Tecgraf.GeoAPI.Geometry;
 using Tecgraf.Utils;
 using static Tecgraf.Licensing.LicenseProvider;
 using Point = Tecgraf.FieldData.Point;

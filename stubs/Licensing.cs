@@ -1,0 +1,21 @@
+// Stand-in for the maker's licence server client (Tecgraf.Licensing). There is no licence server
+// here: it always refuses.
+using System;
+
+namespace Tecgraf.Licensing
+{
+    public static class LicenseProvider
+    {
+        public static Exception exception { get; private set; } = new UnauthorizedAccessException("Licença não validada.");
+
+        public static void Initialize(string secret, string server)
+        {
+        }
+
+        public static bool ValidateFeature(string feature)
+        {
+            exception = new UnauthorizedAccessException("Licença recusada: " + feature);
+            return false;
+        }
+    }
+}
