@@ -119,13 +119,13 @@ namespace AGInterfaces
 
         #endregion
 
-        private System.Windows.Forms.TreeView tree;
+        internal System.Windows.Forms.TreeView tree;
         private System.Windows.Forms.Button btnPasta;
         private System.Windows.Forms.Label lbPercent;
-        private System.Windows.Forms.ComboBox cbPercent;
+        internal System.Windows.Forms.ComboBox cbPercent;
         private System.Windows.Forms.CheckBox ckbAtts;
         private System.Windows.Forms.CheckBox ckbCvtInnerRingsRate;
-        private System.Windows.Forms.CheckBox ckbGenerateSHP;
+        internal System.Windows.Forms.CheckBox ckbGenerateSHP;
         private System.Windows.Forms.Button btnImportar;
         private System.Windows.Forms.StatusStrip statusStrip;
         private System.Windows.Forms.ToolStripStatusLabel lbStatus;

@@ -32,7 +32,7 @@ namespace AGInterfaces
         private int _percent = 100;
         private int _fator = 1;
         private Brands.Name _selectedBrand;
-        private bool _anyEmpty;
+        internal bool _anyEmpty;
         private bool _convert2shp;
         private string secret;
         private object _impInstance;
@@ -156,8 +156,9 @@ namespace AGInterfaces
         {
             string folder = PathC.Combine(new[] { Utils._DataFolder, client, farm, field }.Where(p => p != null).ToArray());
             Directory.CreateDirectory(folder);
-            string file = PathC.Combine(folder, PathC.GetFileNameWithoutExtension(name) + "_" + fs.GeometryType + ".shp");
-            NetTopologySuite.IO.Esri.Shapefile.WriteAllFeatures(fs.To_NTS_Featureset(), file);
+            var features = fs.To_NTS_Featureset();
+            string file = PathC.Combine(folder, PathC.GetFileNameWithoutExtension(name) + "_" + features[0].Geometry.GeometryType + ".shp");
+            NetTopologySuite.IO.Esri.Shapefile.WriteAllFeatures(features, file);
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace Tecgraf.Licensing
 {
     public static class LicenseProvider
     {
-        public static Exception exception { get; private set; } = new UnauthorizedAccessException("Licença não validada.");
+        public static readonly Exception exception = new UnauthorizedAccessException("Licença recusada pelo servidor de licenças.");
 
         public static void Initialize(string secret, string server)
         {
@@ -14,7 +14,6 @@ namespace Tecgraf.Licensing
 
         public static bool ValidateFeature(string feature)
         {
-            exception = new UnauthorizedAccessException("Licença recusada: " + feature);
             return false;
         }
     }

@@ -20,7 +20,7 @@ static class Program
                 var first = fs.Features[0];
                 Tecgraf.FieldData.Point p = first is Point pt ? pt.point : first is Line l ? l.Points[0]
                     : first is Polygon pg ? pg.OuterRing[0] : ((MultiPolygon)first).Polygons[0].OuterRing[0];
-                Console.WriteLine($"{fs.GeometryType} EPSG {fs.EPSG}: {fs.Features.Count} feições, primeira coordenada {p.X:F3} {p.Y:F3}");
+                Console.WriteLine($"{first.GetType().Name} EPSG {fs.EPSG}: {fs.Features.Count} feições, primeira coordenada {p.X:F3} {p.Y:F3}");
             }
         }
     }
