@@ -251,7 +251,7 @@ namespace AGInterfaces.Models
             if (polys?[0].Count == 0 || polys[0][1].Count < 2)
               continue;
 
-            foreach (var multiPoly in polys)
+            foreach (var multiPoly in polys.GetRange(0, 1))
             {
               GeoAPI.Polygon poly = new GeoAPI.Polygon();
               // Only the first ring is read, and it is placed in the outer ring.

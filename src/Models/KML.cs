@@ -180,7 +180,7 @@ namespace AGInterfaces.Models
                 AddToFeature = item1;
                 EPSG_OUT = item2;
                 if (AddToFeature == false) { return _RT; }
-                F_POINTS.EPSG = EPSG_OUT;
+                F_LINESTRINGS.EPSG = EPSG_OUT;
                 Tecgraf.GeoAPI.Feature LINESTRING = CS_Convertion.Reproject(coordinates, 4326, Convert.ToInt32(AE_EPSG_CODE)).To_Tecgraf_Geometry(OgcGeometryType.LineString);
                 F_LINESTRINGS.AddFeature(LINESTRING);
             }
@@ -191,7 +191,7 @@ namespace AGInterfaces.Models
                 AddToFeature = item1;
                 EPSG_OUT = item2;
                 if (AddToFeature == false) { return _RT; }
-                F_POINTS.EPSG = EPSG_OUT;
+                F_POYGONS.EPSG = EPSG_OUT;
                 Tecgraf.GeoAPI.Feature POLYGON = CS_Convertion.Reproject(coordinates, 4326, Convert.ToInt32(AE_EPSG_CODE)).To_Tecgraf_Geometry(OgcGeometryType.Polygon);
                 F_POYGONS.AddFeature(POLYGON);
             }

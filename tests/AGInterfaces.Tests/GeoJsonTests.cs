@@ -26,5 +26,18 @@ namespace AGInterfaces.Tests
             // The lines are given the attribute only the point has.
             Assert.All(fs.Features.Skip(1), f => Assert.Equal("", f.Attributes.Single(a => a.Name == "cor").Value));
         }
+
+        [Fact]
+        public void Deserialize_ReadsASingleFeature_AndAPolygonWithAHoleAsItsOuterRingOnce()
+        {
+            string json = @"{""type"":""Feature"",""properties"":{""ok"":true},""geometry"":{""type"":""Polygon"",""coordinates"":[
+              [[0,0],[10,0],[10,10],[0,10],[0,0]],[[2,2],[3,2],[3,3],[2,2]]]}}";
+
+            Featureset fs = GeoJson.Deserialize(json);
+
+            var poligono = (Polygon)Assert.Single(fs.Features);
+            Assert.Equal(5, poligono.OuterRing.Count);
+            Assert.Equal("True", Assert.Single(poligono.Attributes).Value);
+        }
     }
 }

@@ -51,6 +51,18 @@ namespace AGInterfaces.Tests
         }
 
         [Fact]
+        public void Shapefile_NotInLatitudeLongitude_IsRefusedAndLeftChecked()
+        {
+            string pasta = NovaPasta();
+            Shapefile(Path.Combine(pasta, "utm.shp"), 500000, 7400000);
+            var dialogo = Abre(Brands.Name.SHP, pasta);
+
+            Assert.Empty(dialogo.Importa());
+            Assert.False(IMPORT._CS_ALLOWED);
+            Assert.True(dialogo.tree.Nodes[0].Nodes[0].Checked);
+        }
+
+        [Fact]
         public void GeoJson_IsReadAndWrittenAsShapefileIntoTheDataFolder()
         {
             string pasta = NovaPasta();
