@@ -26,8 +26,8 @@ namespace AGInterfaces
 {
     public partial class IMPORT : Form
     {
-        internal int EPSG_ORI;
-        internal int EPSG_PROJ;
+        private int EPSG_ORI;
+        private int EPSG_PROJ;
         // Percentage of the features to keep; every _fator-th feature is kept when it isn't 100.
         private int _percent = 100;
         private int _fator = 1;

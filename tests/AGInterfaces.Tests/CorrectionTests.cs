@@ -35,20 +35,29 @@ namespace AGInterfaces.Tests
             Assert.Equal("C/F/T/b/f", $"{campo.ClientName}/{campo.FarmName}/{campo.FieldName}/{campo.Boundaries[0].Name}/{campo.Flags[0].Name}");
         }
 
+        /// <summary>
+        /// A UTM point moves to (x, y) and back; a latitude/longitude one stays one, moved by distance.
+        /// </summary>
+        private static void MoveEVolta(Func<List<double>, List<double>> ida, Func<List<double>, List<double>> volta, double x, double y, double distancia)
+        {
+            var utm = ida(new List<double> { 500000, 7400000 });
+            Assert.Equal(x, utm[0], 6);
+            Assert.Equal(y, utm[1], 6);
+            var voltou = volta(utm);
+            Assert.Equal(500000, voltou[0], 6);
+            Assert.Equal(7400000, voltou[1], 6);
+
+            var latLong = new List<double> { -47.06, -22.9 };
+            var movido = ida(latLong);
+            Assert.True(movido.ToTcgPoint().IsLatLong());
+            Assert.Equal(distancia, DistanciaUtm(latLong, movido), 3);
+        }
+
         [Fact]
         public void NovatelFix_MovesUtmByTheOffsetAndBack_AndLatLongByTheOffsetsSize()
         {
-            var utm = NOVATEL.NovatelFix(new List<double> { 500000, 7400000 }, NOVATEL.NovatelType.Others2Novatel);
-            Assert.Equal(500000.0939043333, utm[0], 6);
-            Assert.Equal(7399999.686087, utm[1], 6);
-            var volta = NOVATEL.NovatelFix(utm, NOVATEL.NovatelType.Novatel2Others);
-            Assert.Equal(500000, volta[0], 6);
-            Assert.Equal(7400000, volta[1], 6);
-
-            var latLong = new List<double> { -47.06, -22.9 };
-            var movido = NOVATEL.NovatelFix(latLong, NOVATEL.NovatelType.Others2Novatel);
-            Assert.True(movido.ToTcgPoint().IsLatLong());
-            Assert.Equal(0.32766, DistanciaUtm(latLong, movido), 3);
+            MoveEVolta(c => NOVATEL.NovatelFix(c, NOVATEL.NovatelType.Others2Novatel), c => NOVATEL.NovatelFix(c, NOVATEL.NovatelType.Novatel2Others),
+                500000.0939043333, 7399999.686087, 0.32766);
         }
 
         [Fact]
@@ -63,17 +72,8 @@ namespace AGInterfaces.Tests
         [Fact]
         public void SatelliteFix_MovesUtmByTheOffsetAndBack_AndLatLongByTheOffsetsSize()
         {
-            var utm = SATELLITE.SatelliteFix(new List<double> { 500000, 7400000 }, SATELLITE.CorrectionType.RTK_to_Satellite);
-            Assert.Equal(499999.946457115, utm[0], 6);
-            Assert.Equal(7400000.194454997, utm[1], 6);
-            var volta = SATELLITE.SatelliteFix(utm, SATELLITE.CorrectionType.Satellite_to_RTK);
-            Assert.Equal(500000, volta[0], 6);
-            Assert.Equal(7400000, volta[1], 6);
-
-            var latLong = new List<double> { -47.06, -22.9 };
-            var movido = SATELLITE.SatelliteFix(latLong, SATELLITE.CorrectionType.RTK_to_Satellite);
-            Assert.True(movido.ToTcgPoint().IsLatLong());
-            Assert.Equal(0.20188926, DistanciaUtm(latLong, movido), 3);
+            MoveEVolta(c => SATELLITE.SatelliteFix(c, SATELLITE.CorrectionType.RTK_to_Satellite), c => SATELLITE.SatelliteFix(c, SATELLITE.CorrectionType.Satellite_to_RTK),
+                499999.946457115, 7400000.194454997, 0.20188926);
         }
 
         [Fact]
