@@ -12,12 +12,11 @@ namespace Tecgraf.TRIMBLE
     public class TRIMBLE
     {
         private readonly string dataFolder;
-        public int EPSG { get; }
 
+        /// <summary>The card in folder; its shapefiles are read into epsg by the caller (ReadSHP).</summary>
         public TRIMBLE(string folder, int epsg)
         {
             dataFolder = Path.Combine(folder, "AgGPS", "Data");
-            EPSG = epsg;
         }
 
         /// <summary>True when the folder is a display card: it holds AgGPS/Data.</summary>
