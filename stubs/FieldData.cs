@@ -128,8 +128,13 @@ namespace Tecgraf.FieldData
         {
             if (from == to)
                 return (x, y);
-            return new CoordinateTransformationFactory().CreateFromCoordinateSystems(Sistema(from), Sistema(to)).MathTransform.Transform(x, y);
+            // One transformation a pair of codes, built on first use rather than for every point.
+            if (!Transformacoes.TryGetValue((from, to), out MathTransform transform))
+                Transformacoes[(from, to)] = transform = new CoordinateTransformationFactory().CreateFromCoordinateSystems(Sistema(from), Sistema(to)).MathTransform;
+            return transform.Transform(x, y);
         }
+
+        private static readonly Dictionary<(int, int), MathTransform> Transformacoes = new Dictionary<(int, int), MathTransform>();
 
         private static CoordinateSystem Sistema(int epsg)
         {

@@ -112,9 +112,15 @@ namespace Tecgraf.GeoAPI
             return new FieldPoint(x, y, p.Z);
         }
 
+        /// <summary>A 2D point where the coordinate has no Z.</summary>
+        internal static FieldPoint ToFieldPoint(Coordinate c)
+        {
+            return double.IsNaN(c.Z) ? new FieldPoint(c.X, c.Y) : new FieldPoint(c.X, c.Y, c.Z);
+        }
+
         public static Feature To_Tecgraf_Geometry(this List<CoordinateZ> coords, OgcGeometryType type)
         {
-            var points = coords.Select(c => double.IsNaN(c.Z) ? new FieldPoint(c.X, c.Y) : new FieldPoint(c.X, c.Y, c.Z)).ToList();
+            var points = coords.Select(ToFieldPoint).ToList();
             switch (type)
             {
                 case OgcGeometryType.Point: return new Point { point = points[0] };
@@ -169,7 +175,7 @@ namespace Tecgraf.GeoAPI.GeometryConversionExtensions
         /// <summary>Point, line, polygon (outer ring) or multipolygon, with the attribute table.</summary>
         public static Feature To_Tecgraf_Feature(this IFeature feature)
         {
-            List<FieldPoint> Pontos(Geometry g) => g.Coordinates.Select(c => double.IsNaN(c.Z) ? new FieldPoint(c.X, c.Y) : new FieldPoint(c.X, c.Y, c.Z)).ToList();
+            List<FieldPoint> Pontos(Geometry g) => g.Coordinates.Select(CS_Convertion.ToFieldPoint).ToList();
             Polygon Poligono(NetTopologySuite.Geometries.Polygon pg) => new Polygon { OuterRing = Pontos(pg.ExteriorRing) };
             Feature ret;
             switch (feature.Geometry)

@@ -57,7 +57,6 @@ namespace Tecgraf.Shapefile
                     fs.AddFeature(feature);
                 }
             }
-            fs.EPSG = epsgOri;
             return CS_Convertion.Reproject(fs, epsgOri, epsgProj);
         }
     }
