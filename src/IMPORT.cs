@@ -157,6 +157,10 @@ namespace AGInterfaces
             string folder = PathC.Combine(new[] { Utils._DataFolder, client, farm, field }.Where(p => p != null).ToArray());
             Directory.CreateDirectory(folder);
             var features = fs.To_NTS_Featureset();
+            // An empty text is written as no value, which a number column also takes
+            foreach (var atts in features.Select(f => f.Attributes))
+                foreach (string nome in atts.GetNames().Where(n => "".Equals(atts[n])))
+                    atts[nome] = null;
             string file = PathC.Combine(folder, PathC.GetFileNameWithoutExtension(name) + "_" + features[0].Geometry.GeometryType + ".shp");
             NetTopologySuite.IO.Esri.Shapefile.WriteAllFeatures(features, file);
         }

@@ -66,8 +66,9 @@ namespace AGInterfaces.Tests
         public void GeoJson_IsReadAndWrittenAsShapefileIntoTheDataFolder()
         {
             string pasta = NovaPasta();
-            Grava(Path.Combine(pasta, "talhao.geojson"), @"{""type"":""FeatureCollection"",""features"":[{""type"":""Feature"",""properties"":{""nome"":""T1""},
-                ""geometry"":{""type"":""Polygon"",""coordinates"":[[[-47.0,-22.9],[-47.01,-22.9],[-47.01,-22.91],[-47.0,-22.9]]]}}]}");
+            Grava(Path.Combine(pasta, "talhao.geojson"), @"{""type"":""FeatureCollection"",""features"":[{""type"":""Feature"",""properties"":{""nome"":""T1"",""ha"":12.5},
+                ""geometry"":{""type"":""Polygon"",""coordinates"":[[[-47.0,-22.9],[-47.01,-22.9],[-47.01,-22.91],[-47.0,-22.9]]]}},
+                {""type"":""Feature"",""properties"":{""nome"":""T2""},""geometry"":{""type"":""Polygon"",""coordinates"":[[[-47.1,-22.9],[-47.11,-22.9],[-47.11,-22.91],[-47.1,-22.9]]]}}]}");
             Tecgraf.Utils.Utils._DataFolder = NovaPasta();
             var dialogo = Abre(Brands.Name.GEOJSON, pasta);
             dialogo.ckbGenerateSHP.Checked = true;
@@ -78,7 +79,8 @@ namespace AGInterfaces.Tests
             Assert.Equal(32723, fs.EPSG);
             NaZona23S(((Polygon)fs.Features[0]).OuterRing[0]);
             var escrito = NetTopologySuite.IO.Esri.Shapefile.ReadAllFeatures(Path.Combine(Tecgraf.Utils.Utils._DataFolder, "talhao_Polygon.shp"));
-            Assert.Equal("T1", Assert.Single(escrito).Attributes["nome"]);
+            Assert.Equal(new object[] { "T1", 12.5, "T2", null }, escrito.SelectMany(f => new[] { f.Attributes["nome"], f.Attributes["ha"] }));
+            Assert.Equal("", Valor(fs.Features[1], "ha"));
         }
 
         [Fact]
