@@ -94,7 +94,7 @@ namespace AGInterfaces.Models
                     {
                         List<string> COORDS = new List<string>();
                         // KML separates tuples by spaces and values by commas, e.g. "-47.1,-22.5,0
-                        // -47.2,-22.6,0" gives six values read in steps of three.
+                        // -47.2,-22.6,0" gives two tuples, each read on its own.
                         foreach (var subCoor in XML.ReadString().Split(' '))
                         {
                             if (subCoor != " " && subCoor != "" && subCoor != "\n")
@@ -102,23 +102,22 @@ namespace AGInterfaces.Models
                                 COORDS.Add(subCoor);
                             }
                         }
-                        List<string> COORDS_LL = new List<string>();
+                        List<string[]> COORDS_LL = new List<string[]>();
                         for (int i = 0; i < COORDS.Count; i++)
                         {
-                            COORDS_LL.AddRange(COORDS[i].Split(',').ToList());
+                            COORDS_LL.Add(COORDS[i].Split(','));
                         }
                         List<CoordinateZ> COORDENADAS = new List<CoordinateZ>();
-                        // The step of three assumes every tuple carries altitude; a tuple of only
-                        // lon,lat shifts the rest out of alignment. Altitude is dropped and Z set
-                        // to 0.
-                        for (int i = 0; i < COORDS_LL.Count; i += 3)
+                        // x and y are a tuple's first two values, with or without the altitude.
+                        // Altitude is dropped and Z set to 0.
+                        for (int i = 0; i < COORDS_LL.Count; i++)
                         {
                             try
                             {
                                 // Invariant culture keeps the decimal point as the separator
                                 // whatever the system locale. A bad or short tuple is silently
                                 // skipped.
-                                COORDENADAS.Add(new CoordinateZ(Convert.ToDouble(COORDS_LL[i], INVARIANT), Convert.ToDouble(COORDS_LL[i + 1], INVARIANT), 0));
+                                COORDENADAS.Add(new CoordinateZ(Convert.ToDouble(COORDS_LL[i][0], INVARIANT), Convert.ToDouble(COORDS_LL[i][1], INVARIANT), 0));
                             }
 
                             catch

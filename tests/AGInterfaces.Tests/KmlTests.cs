@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using AGInterfaces.Models;
@@ -29,15 +30,17 @@ namespace AGInterfaces.Tests
             string kml = Grava(Path.Combine(pasta, "a.kml"), Kml);
             Grava(Path.Combine(conteudo, "doc.kml"), Kml);
             string kmz = Zip(Path.Combine(pasta, "a.kmz"), conteudo);
+            string semAltitude = Grava(Path.Combine(pasta, "b.kml"), Kml.Replace(",0 ", " ").Replace(",0<", "<"));
 
-            foreach (string arquivo in new[] { kml, kmz })
+            foreach (string arquivo in new[] { kml, kmz, semAltitude })
             {
                 var sets = Autorizado(true).READ_KML(arquivo, 32722);
 
                 Assert.Equal(new[] { GeometryType.Point, GeometryType.Line, GeometryType.Polygon }, sets.Select(s => s.GeometryType).ToArray());
                 Assert.Equal(new[] { 1, 1, 1 }, sets.Select(s => s.Features.Count));
                 Assert.All(sets, s => Assert.Equal(32723, s.EPSG));
-                Assert.Equal(4, ((Polygon)sets[2].Features[0]).OuterRing.Count);
+                Assert.Equal(new[] { -47.0, -22.9, -47.01, -22.9, -47.01, -22.91, -47.0, -22.9 }, ((Polygon)sets[2].Features[0]).OuterRing.SelectMany(p => new[] { Math.Round(p.X, 6), Math.Round(p.Y, 6) }));
+                Assert.Equal(2, ((Line)sets[1].Features[0]).Points.Count);
                 Assert.Equal(-47.06, ((Point)sets[0].Features[0]).point.X, 6);
             }
         }
