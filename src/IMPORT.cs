@@ -157,7 +157,7 @@ namespace AGInterfaces
             string folder = PathC.Combine(new[] { Utils._DataFolder, client, farm, field }.Where(p => p != null).ToArray());
             Directory.CreateDirectory(folder);
             var features = fs.To_NTS_Featureset();
-            // An empty text is written as no value, which a number column also takes
+            // An empty text is written as no value, which a number column also takes.
             foreach (var atts in features.Select(f => f.Attributes))
                 foreach (string nome in atts.GetNames().Where(n => "".Equals(atts[n])))
                     atts[nome] = null;
