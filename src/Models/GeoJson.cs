@@ -23,7 +23,7 @@ namespace AGInterfaces.Models
       public Geometry Geometry { get; set; }
 
       [JsonProperty("id")]
-      public int Id { get; set; }
+      public string Id { get; set; }
 
       [JsonProperty("properties")]
       public dynamic Properties { get; set; }
@@ -91,8 +91,8 @@ namespace AGInterfaces.Models
       foreach (var feature in features.Features)
       {
         // The geometry type is upper-cased so that matching ignores case, for example "Point" and
-        // "POINT" both match.
-        string type = feature.Geometry.Type.ToUpperInvariant();
+        // "POINT" both match. A feature with no geometry has no type and is skipped.
+        string type = feature.Geometry?.Type?.ToUpperInvariant();
         List<GeoAPI.Attribute> attrs = new List<GeoAPI.Attribute>();
 
         if (feature.Properties != null)
@@ -213,7 +213,7 @@ namespace AGInterfaces.Models
             List<List<List<double?>>> multiLines = Newtonsoft.Json.JsonConvert.DeserializeObject<List<List<List<double?>>>>(feature.Geometry.Coordinates.ToString());
             // Each part of a multi-line becomes its own line, and all of them share this feature's
             // attribute list instance.
-            if (multiLines?[0].Count == 0 || multiLines[0][1].Count < 2)
+            if (multiLines?.Count == 0 || multiLines[0].Count < 2 || multiLines[0][1].Count < 2)
               continue;
 
             foreach (var multiLine in multiLines)
@@ -248,7 +248,7 @@ namespace AGInterfaces.Models
           // Polygon
           case "POLYGON":
             List<List<List<double?>>> polys = Newtonsoft.Json.JsonConvert.DeserializeObject<List<List<List<double?>>>>(feature.Geometry.Coordinates.ToString());
-            if (polys?[0].Count == 0 || polys[0][1].Count < 2)
+            if (polys?.Count == 0 || polys[0].Count < 2 || polys[0][1].Count < 2)
               continue;
 
             foreach (var multiPoly in polys.GetRange(0, 1))

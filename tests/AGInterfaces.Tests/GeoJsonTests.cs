@@ -8,11 +8,15 @@ namespace AGInterfaces.Tests
     public class GeoJsonTests
     {
         [Fact]
-        public void Deserialize_ReadsA3DPointWithANullPropertyAndEachPartOfAMultiLineString()
+        public void Deserialize_ReadsA3DPointWithANullPropertyAndEachPartOfAMultiLineString_AndSkipsAFeatureWithATextIdAndNoGeometryOrEmptyParts()
         {
             string json = @"{""type"":""FeatureCollection"",""features"":[
               {""type"":""Feature"",""geometry"":{""type"":""Point"",""coordinates"":[-47.1,-22.5,610.5]},""properties"":{""nome"":""poste"",""cor"":null}},
-              {""type"":""Feature"",""geometry"":{""type"":""MultiLineString"",""coordinates"":[[[-47.0,-22.0],[-47.1,-22.1]],[[-48.0,-23.0],[-48.1,-23.1],[-48.2,-23.2]]]},""properties"":{""nome"":""linha""}}]}";
+              {""type"":""Feature"",""geometry"":{""type"":""MultiLineString"",""coordinates"":[[[-47.0,-22.0],[-47.1,-22.1]],[[-48.0,-23.0],[-48.1,-23.1],[-48.2,-23.2]]]},""properties"":{""nome"":""linha""}},
+              {""type"":""Feature"",""id"":""sem-geometria"",""geometry"":null,""properties"":{""nome"":""nada""}},
+              {""type"":""Feature"",""geometry"":{""type"":""MultiLineString"",""coordinates"":[]}},
+              {""type"":""Feature"",""geometry"":{""type"":""MultiLineString"",""coordinates"":[[[-47.0,-22.0]]]}},
+              {""type"":""Feature"",""geometry"":{""type"":""Polygon"",""coordinates"":[]}}]}";
 
             Featureset fs = GeoJson.Deserialize(json);
 
