@@ -70,7 +70,8 @@ namespace AGInterfaces.Models
             List<List<CoordinateZ>> POINTS = new List<List<CoordinateZ>>();
             List<List<CoordinateZ>> LINESTRINGS = new List<List<CoordinateZ>>();
             List<List<CoordinateZ>> POLYGONS = new List<List<CoordinateZ>>();
-            var XML = System.Xml.XmlReader.Create(ARQUIVO);
+            // The reader is disposed once the loop ends or throws, so the file is not kept open.
+            using (var XML = System.Xml.XmlReader.Create(ARQUIVO))
             while (XML.Read())
             {
                 // TIPO keeps the last geometry element seen, so each coordinates block is filed
@@ -125,6 +126,8 @@ namespace AGInterfaces.Models
 
                             }
                         }
+                        // A coordinates element with no readable tuple is not filed.
+                        if (COORDENADAS.Count == 0) continue;
                         switch (TIPO)
                         {
                             case "POINT":

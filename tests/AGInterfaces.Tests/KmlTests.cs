@@ -42,6 +42,8 @@ namespace AGInterfaces.Tests
                 Assert.Equal(new[] { -47.0, -22.9, -47.01, -22.9, -47.01, -22.91, -47.0, -22.9 }, ((Polygon)sets[2].Features[0]).OuterRing.SelectMany(p => new[] { Math.Round(p.X, 6), Math.Round(p.Y, 6) }));
                 Assert.Equal(2, ((Line)sets[1].Features[0]).Points.Count);
                 Assert.Equal(-47.06, ((Point)sets[0].Features[0]).point.X, 6);
+                // The file is closed once read.
+                File.Open(arquivo, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
             }
         }
 
