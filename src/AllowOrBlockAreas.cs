@@ -392,7 +392,7 @@ namespace AGInterfaces
 
         /// <summary>
         /// Reads the fields from a JSON export and registers their outer boundaries as WGS 84 (EPSG
-        /// 4326) areas. A missing file returns false at once.
+        /// 4326) areas, returning the registration's result. A missing file returns false at once.
         /// </summary>
         public static bool RegisterAreas(string jsonFile = @"C:\Tecgraf\AgroCAD\Data\agkexport.json")
         {
@@ -407,9 +407,8 @@ namespace AGInterfaces
             List<Tecgraf.FieldData.Field> LFields = JsonConvert.DeserializeObject<List<Tecgraf.FieldData.Field>>(Json);
             try
             {
-                // The work runs on a thread-pool thread and the method does not wait for it, so
-                // registration may still be running after the method returns. Exceptions thrown
-                // inside the task are not caught by the catch block below.
+                // The work runs on a thread-pool thread and the method waits for its result, so
+                // exceptions thrown inside the task reach the catch block below.
                 var task = Task.Run(() =>
                 {
                     // When no allowed limits are loaded yet, they are fetched from the server
@@ -421,8 +420,9 @@ namespace AGInterfaces
                         a.GetAreasFromServer();
                     }
 
-                    AGInterfaces.AllowOrBlockAreas.RegisterAreas(LFields, 4326);
+                    return AGInterfaces.AllowOrBlockAreas.RegisterAreas(LFields, 4326);
                 });
+                return task.Result;
             }
             catch (Exception e)
             {
