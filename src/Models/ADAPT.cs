@@ -59,12 +59,12 @@ namespace AGInterfaces.Models
                 if (guidances.TIPO == I18n.TXT("@Adapt_obj_AbLine"))
                 {
                     var abline = (AbLine)gp;
-                    // A zero X or Y in point A ends the whole loop, not just this pattern.
-                    // Patterns already collected are kept, and the remaining ids are not read.
+                    // A zero X or Y in point A skips this pattern, and the remaining ids are still
+                    // read.
                     if (abline.A.X == 0)
-                        break;
+                        continue;
                     if (abline.A.Y == 0)
-                        break;
+                        continue;
                     var pontos = new List<Point> { abline.A, abline.B };
                     LLinhas.Add(new LINHAS(pontos, "LAB", guidances.NOME));
                 }
@@ -106,7 +106,7 @@ namespace AGInterfaces.Models
                     foreach (LineString line in curva.Shape)
                     {
                         // The Count check comes first, so an empty shape is skipped instead of
-                        // throwing. Unlike the AB branches, a zero point only skips this shape.
+                        // throwing. Unlike the AB curve branch, a zero point only skips this shape.
                         if (line.Points.Count != 0 && line.Points?[0].X != 0 && line.Points?[0].Y != 0)
                         {
                             LLinhas.Add(new LINHAS(line.Points, "ADA", guidances.NOME));
