@@ -50,8 +50,7 @@ namespace AGInterfaces
                             // files and other callers keep it.
                             int old_EPSG = EPSG_PROJ;
                             if (_convert2shp) EPSG_PROJ = 4326;
-                            (bool, Featureset, int) returnVERION = AGInterfaces.Models.VERION.ImportVerion(nodeItem.Name, EPSG_PROJ);
-                            Featureset FS = returnVERION.Item2;
+                            Featureset FS = AGInterfaces.Models.VERION.ImportVerion(nodeItem.Name, EPSG_PROJ).Item2;
                             EPSG_PROJ = old_EPSG;
 
                             // A file that yields no features is not added and stays checked, so it

@@ -380,10 +380,8 @@ namespace AGInterfaces
                         tree.Update();
                     }));
 
-                    string fileName = nodeItem.Name;
-
                     KML kml = new KML(secret);
-                    List<Featureset> ret = kml.READ_KML(fileName, EPSG_PROJ);
+                    List<Featureset> ret = kml.READ_KML(nodeItem.Name, EPSG_PROJ);
 
                     List<Featureset> lfs = new List<Featureset>();
                     // A result counts as non-empty only when the first featureset has features.
@@ -510,8 +508,7 @@ namespace AGInterfaces
                     }));
 
                     // The file is read whole into memory before deserializing.
-                    Featureset returned = GeoJson.Deserialize(File.ReadAllText(nodeItem.Name));
-                    List<Featureset> ret = new List<Featureset> { returned };
+                    List<Featureset> ret = new List<Featureset> { GeoJson.Deserialize(File.ReadAllText(nodeItem.Name)) };
 
                     List<Featureset> lfs = new List<Featureset>();
                     if ((ret != null && ret.Count > 0) && ret[0].Features.Count > 0)
@@ -614,8 +611,8 @@ namespace AGInterfaces
         private void PopulateFendtZip(string selectedFolder, string filter)
         {
             List<string> zipFiles = Tecgraf.IO.IO.BrowseFiles(selectedFolder, false, filter);
-            string folderSufix = "Fendt";
-            string path = PathC.Combine(PathC.GetTempPath(), folderSufix);
+            string folderSuffix = "Fendt";
+            string path = PathC.Combine(PathC.GetTempPath(), folderSuffix);
 
             // The shared folder is cleared first so shapefiles from an earlier run don't show up
             // in the list.
@@ -623,7 +620,7 @@ namespace AGInterfaces
 
             List<string> lShapes = new List<string>();
             foreach (string zipFile in zipFiles)
-                lShapes.AddRange(ReadFendtZip(zipFile, folderSufix));
+                lShapes.AddRange(ReadFendtZip(zipFile, folderSuffix));
 
             if (lShapes.Count > 0)
             {
@@ -716,9 +713,7 @@ namespace AGInterfaces
         /// </summary>
         private void PopulateAgData(string selectedFolder)
         {
-            TRIMBLE objTrimble;
-            
-            objTrimble = new TRIMBLE(selectedFolder, EPSG_PROJ);
+            TRIMBLE objTrimble = new TRIMBLE(selectedFolder, EPSG_PROJ);
             _impInstance = objTrimble;
 
             // A folder that the card cannot be set up from only updates the status text. The tree
