@@ -52,9 +52,7 @@ namespace AGInterfaces.Models
             // extraction returns null with nothing recorded.
             if (Path.GetExtension(ARQUIVO).ToUpper() == ".KMZ")
             {
-                var (item1, item2) = Tecgraf.IO.ZIP.Extract_KMZ(ARQUIVO);
-                bool resultado = item1;
-                string extractedFile = item2;
+                var (resultado, extractedFile) = Tecgraf.IO.ZIP.Extract_KMZ(ARQUIVO);
                 if (resultado)
                 {
                     ARQUIVO = extractedFile;
@@ -154,7 +152,7 @@ namespace AGInterfaces.Models
                 CoordinateType = Featureset.Coordinate_Type.Local,
                 EPSG = EPSG_OUT
             };
-            Featureset F_POYGONS = new Featureset(GeometryType.MULTIPOLIGON)
+            Featureset F_POLYGONS = new Featureset(GeometryType.MULTIPOLIGON)
             {
                 CoordinateType = Featureset.Coordinate_Type.Local,
                 EPSG = EPSG_OUT
@@ -162,12 +160,10 @@ namespace AGInterfaces.Models
             List<Featureset> _RT = new List<Featureset>();
             foreach (var coordinates in POINTS)
             {
-                bool AddToFeature = false;
+                bool AddToFeature;
                 // Only the first vertex of each geometry is checked; a failure stops the import
                 // and returns whatever was collected so far, which is still empty at this point.
-                var (item1, item2) = IMPORT.CS_CHECK(coordinates[0].Y, coordinates[0].X, EPSG_OUT);
-                AddToFeature = item1;
-                EPSG_OUT = item2;
+                (AddToFeature, EPSG_OUT) = IMPORT.CS_CHECK(coordinates[0].Y, coordinates[0].X, EPSG_OUT);
                 if (AddToFeature == false) { return _RT; }
                 F_POINTS.EPSG = EPSG_OUT;
                 // Coordinates are taken as WGS84 longitude/latitude (EPSG 4326) and projected to
@@ -177,10 +173,8 @@ namespace AGInterfaces.Models
             }
             foreach (var coordinates in LINESTRINGS)
             {
-                bool AddToFeature = false;
-                var (item1, item2) = IMPORT.CS_CHECK(coordinates[0].Y, coordinates[0].X, EPSG_OUT);
-                AddToFeature = item1;
-                EPSG_OUT = item2;
+                bool AddToFeature;
+                (AddToFeature, EPSG_OUT) = IMPORT.CS_CHECK(coordinates[0].Y, coordinates[0].X, EPSG_OUT);
                 if (AddToFeature == false) { return _RT; }
                 F_LINESTRINGS.EPSG = EPSG_OUT;
                 Tecgraf.GeoAPI.Feature LINESTRING = CS_Convertion.Reproject(coordinates, 4326, Convert.ToInt32(AE_EPSG_CODE)).To_Tecgraf_Geometry(OgcGeometryType.LineString);
@@ -188,14 +182,12 @@ namespace AGInterfaces.Models
             }
             foreach (var coordinates in POLYGONS)
             {
-                bool AddToFeature = false;
-                var (item1, item2) = IMPORT.CS_CHECK(coordinates[0].Y, coordinates[0].X, EPSG_OUT);
-                AddToFeature = item1;
-                EPSG_OUT = item2;
+                bool AddToFeature;
+                (AddToFeature, EPSG_OUT) = IMPORT.CS_CHECK(coordinates[0].Y, coordinates[0].X, EPSG_OUT);
                 if (AddToFeature == false) { return _RT; }
-                F_POYGONS.EPSG = EPSG_OUT;
+                F_POLYGONS.EPSG = EPSG_OUT;
                 Tecgraf.GeoAPI.Feature POLYGON = CS_Convertion.Reproject(coordinates, 4326, Convert.ToInt32(AE_EPSG_CODE)).To_Tecgraf_Geometry(OgcGeometryType.Polygon);
-                F_POYGONS.AddFeature(POLYGON);
+                F_POLYGONS.AddFeature(POLYGON);
             }
             // Only feature sets that received at least one feature are returned, in the order
             // points, lines, polygons.
@@ -207,9 +199,9 @@ namespace AGInterfaces.Models
             {
                 _RT.Add(F_LINESTRINGS);
             }
-            if (F_POYGONS?.Features?.Count > 0)
+            if (F_POLYGONS?.Features?.Count > 0)
             {
-                _RT.Add(F_POYGONS);
+                _RT.Add(F_POLYGONS);
             }
             return _RT;
         }
