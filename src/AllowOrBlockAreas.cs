@@ -200,43 +200,43 @@ namespace AGInterfaces
                     }
                 }
 
-                foreach (AdaptiveCurve Headland_i in Field_i.Adaptives)
+                foreach (AdaptiveCurve Adaptive_i in Field_i.Adaptives)
                 {
                     foreach (List<Tecgraf.FieldData.Point> Area_i in LAREAS_ALLOWED)
                     {
                         // Curves and lines use 0.5 as the fourth argument, not the 0.8 used for
                         // closed shapes such as boundaries and headlands.
-                        if (AGENGINE.AGE_CHECK(Area_i.ToCoordinateList_NTS(), Headland_i.Points.ToCoordinateList_NTS(), 1, 0.5, false))
+                        if (AGENGINE.AGE_CHECK(Area_i.ToCoordinateList_NTS(), Adaptive_i.Points.ToCoordinateList_NTS(), 1, 0.5, false))
                         {
-                            Field_o.Adaptives.Add(Headland_i);
+                            Field_o.Adaptives.Add(Adaptive_i);
                             break;
                         }
                     }
                 }
 
-                foreach (ABCurve Headland_i in Field_i.ABCurves)
+                foreach (ABCurve ABCurve_i in Field_i.ABCurves)
                 {
                     foreach (List<Tecgraf.FieldData.Point> Area_i in LAREAS_ALLOWED)
                     {
-                        if (AGENGINE.AGE_CHECK(Area_i.ToCoordinateList_NTS(), Headland_i.Points.ToCoordinateList_NTS(), 1, 0.5, false))
+                        if (AGENGINE.AGE_CHECK(Area_i.ToCoordinateList_NTS(), ABCurve_i.Points.ToCoordinateList_NTS(), 1, 0.5, false))
                         {
-                            Field_o.ABCurves.Add(Headland_i);
+                            Field_o.ABCurves.Add(ABCurve_i);
                             break;
                         }
                     }
                 }
 
-                foreach (ABLine Headland_i in Field_i.ABLines)
+                foreach (ABLine ABLine_i in Field_i.ABLines)
                 {
                     // An AB line has only its two end points, so the check runs on those two
                     // coordinates alone; the rest of the line is not tested.
-                    List<Tecgraf.FieldData.Point> LPoints = new List<Tecgraf.FieldData.Point> { Headland_i.A, Headland_i.B };
+                    List<Tecgraf.FieldData.Point> LPoints = new List<Tecgraf.FieldData.Point> { ABLine_i.A, ABLine_i.B };
 
                     foreach (List<Tecgraf.FieldData.Point> Area_i in LAREAS_ALLOWED)
                     {
                         if (AGENGINE.AGE_CHECK(Area_i.ToCoordinateList_NTS(), LPoints.ToCoordinateList_NTS(), 1, 0.5, false))
                         {
-                            Field_o.ABLines.Add(Headland_i);
+                            Field_o.ABLines.Add(ABLine_i);
                             break;
                         }
                     }
@@ -286,9 +286,9 @@ namespace AGInterfaces
 
             foreach (Featureset Fs in LFeaturesets)
             {
-                Featureset _FS_ = new Featureset(Fs.GeometryType);
+                Featureset Fs_Out = new Featureset(Fs.GeometryType);
 
-                _FS_.EPSG = Fs.EPSG;
+                Fs_Out.EPSG = Fs.EPSG;
 
                 List<NetTopologySuite.Features.Feature> Features = Fs.To_NTS_Featureset();
 
@@ -324,16 +324,16 @@ namespace AGInterfaces
                         {
                             // Each passing feature is converted back to the Tecgraf type and added
                             // once. The break skips the remaining areas.
-                            _FS_.AddFeature(Feature_i.To_Tecgraf_Feature());
+                            Fs_Out.AddFeature(Feature_i.To_Tecgraf_Feature());
                             break;
                         }
                     }
                 }
 
                 // Sets with no remaining features are left out of the result.
-                if (_FS_.Features.Count > 0)
+                if (Fs_Out.Features.Count > 0)
                 {
-                    LFs_Out.Add( _FS_);
+                    LFs_Out.Add( Fs_Out);
                 }
             }
 
