@@ -15,11 +15,11 @@ namespace AGInterfaces.Models
         {
             List<string> LFiles = new List<string>();
             
-            string[] DG = Directory.GetDirectories(selectedFolder, "Documentation", SearchOption.AllDirectories);
+            string[] documentationFolders = Directory.GetDirectories(selectedFolder, "Documentation", SearchOption.AllDirectories);
             
-            foreach (var driver in DG)
+            foreach (var documentationFolder in documentationFolders)
             {
-                foreach (var field in Directory.GetDirectories(driver))
+                foreach (var field in Directory.GetDirectories(documentationFolder))
                 {
                     foreach (var fdlFile in Directory.GetFiles(field, "*.fdl"))
                     {

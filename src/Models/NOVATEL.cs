@@ -48,7 +48,7 @@ namespace AGInterfaces.Models {
 				case NovatelType.Novatel2Others: x = x1 - diffX; y = y1 - diffY; break;
 			}
 			if (!IsLatLong) { CoorNovatelXY.Add(x); CoorNovatelXY.Add(y); } else {
-				var ret2 = Tecgraf.FieldData.CoordinateSystemConversion.ToLatLong(x, y, (int)zoneUTM, hemisf);
+				var ret2 = Tecgraf.FieldData.CoordinateSystemConversion.ToLatLong(x, y, zoneUTM, hemisf);
 				CoorNovatelXY.Add(ret2.X);
 				CoorNovatelXY.Add(ret2.Y);
 			}

@@ -83,9 +83,9 @@ namespace AGInterfaces.Models
             }
             else
             {
-                var netWDecimal = CoordinateSystemConversion.ToLatLong(newX, newY, _UTMZone, _utmHemisphere);
-                rt.Add(netWDecimal.X);
-                rt.Add(netWDecimal.Y);
+                var newLatLong = CoordinateSystemConversion.ToLatLong(newX, newY, _UTMZone, _utmHemisphere);
+                rt.Add(newLatLong.X);
+                rt.Add(newLatLong.Y);
             }
 
             return rt;
@@ -116,14 +116,14 @@ namespace AGInterfaces.Models
         internal static Field SatelliteFix(Field field, CorrectionType Type)
         {
             Field fd = new Field() { ClientName = field.ClientName, FarmName = field.FarmName, FieldName = field.FieldName };
-            foreach (var abLine in field.ABCurves)
+            foreach (var abCurve in field.ABCurves)
             {
                 ABCurve ab = new ABCurve()
                 {
-                    Heading = abLine.Heading,
-                    Length = abLine.Length,
-                    Name = abLine.Name,
-                    Points = SatelliteFix(abLine.Points, Type),
+                    Heading = abCurve.Heading,
+                    Length = abCurve.Length,
+                    Name = abCurve.Name,
+                    Points = SatelliteFix(abCurve.Points, Type),
                 };
                 fd.ABCurves.Add(ab);
             }
@@ -150,38 +150,38 @@ namespace AGInterfaces.Models
                 };
                 fd.Adaptives.Add(_Adapt);
             }
-            foreach (var boundarys in field.Boundaries)
+            foreach (var boundary in field.Boundaries)
             {
                 Boundary _Bound = new Boundary()
                 {
-                    Area = boundarys.Area,
-                    Name = boundarys.Name,
-                    Passable = boundarys.Passable,
-                    Rate = boundarys.Rate,
-                    Type = boundarys.Type,
-                    Points = SatelliteFix(boundarys.Points, Type)
+                    Area = boundary.Area,
+                    Name = boundary.Name,
+                    Passable = boundary.Passable,
+                    Rate = boundary.Rate,
+                    Type = boundary.Type,
+                    Points = SatelliteFix(boundary.Points, Type)
                 };
                 fd.Boundaries.Add(_Bound);
             }
-            foreach (var headlands in field.Headlands)
+            foreach (var headland in field.Headlands)
             {
                 Headland _Headland = new Headland()
                 {
-                    BoundaryID = headlands.BoundaryID,
-                    Name = headlands.Name,
-                    Offset = headlands.Offset,
-                    Rate = headlands.Rate,
-                    Type = headlands.Type,
-                    Points = SatelliteFix(headlands.Points, Type)
+                    BoundaryID = headland.BoundaryID,
+                    Name = headland.Name,
+                    Offset = headland.Offset,
+                    Rate = headland.Rate,
+                    Type = headland.Type,
+                    Points = SatelliteFix(headland.Points, Type)
                 };
                 fd.Headlands.Add(_Headland);
             }
-            foreach (var flags in field.Flags)
+            foreach (var flag in field.Flags)
             {
                 Flag _flag = new Flag()
                 {
-                    Name = flags.Name,
-                    Point = SatelliteFix(flags.Point, Type)
+                    Name = flag.Name,
+                    Point = SatelliteFix(flag.Point, Type)
                 };
                 fd.Flags.Add(_flag);
             }
